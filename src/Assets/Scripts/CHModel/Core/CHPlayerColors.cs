@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CHModel
+{
+	public class CHPlayerColors : MonoBehaviour
+	{
+		public Color LineColor;
+
+		public Color FillColor;
+	}
+}

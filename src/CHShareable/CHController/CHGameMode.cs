@@ -1,0 +1,13 @@
+namespace CHController
+{
+	public enum CHGameMode
+	{
+		SinglePlayer,
+
+		Multiplayer,
+
+		Private,
+
+		TwoPlayers
+	}
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Difficulty classification for singe payer mode
+/// </summary>
+namespace CHModel
+{
+	internal enum CHDifficulty
+	{
+		Easy = 1,
+		Medium,
+		Hard
+	}
+}
