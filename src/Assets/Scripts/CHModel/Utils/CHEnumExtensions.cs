@@ -1,6 +1,4 @@
 using CHController;
-using CHExtendables;
-using CHFactory;
 
 using CHNetwork;
 using UnityEngine;
