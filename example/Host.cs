@@ -31,8 +31,6 @@ namespace Dotlands.Example
         /// <summary>Opens the first scene: Gameplay alone opens the two-player mode, as pressing Play on it would.</summary>
         public void Start(string scene)
         {
-            UnityEngine.Screen.width = 1440;
-            UnityEngine.Screen.height = 2960;
             Scenes.Register();
             Engine.LoadScene(scene);
             RemoteSettings.ForceUpdate();

@@ -10,6 +10,8 @@ namespace Dotlands.Example
     {
         public static void Main(string[] args)
         {
+            UnityEngine.Screen.width = 1440;
+            UnityEngine.Screen.height = 2960;
             Host host = new Host(true);
             host.Start(args.Length > 0 ? args[0] : "Menu");
             Console.WriteLine(host.Screen());

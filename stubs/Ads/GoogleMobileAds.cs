@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads network (GoogleMobileAds.Api): ads load at once, a banner shows and hides,
-// and a shown interstitial closes on a later frame, as a player closing it would.
+// and a shown interstitial closes a second later, as a player closing it would.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -86,7 +86,7 @@ namespace GoogleMobileAds.Api
 
         private IEnumerator Close(GameObject go)
         {
-            yield return null;
+            yield return new WaitForSecondsRealtime(1f);
             Showing = false;
             UnityEngine.Object.Destroy(go);
             if (OnAdClosed != null)

@@ -55,10 +55,7 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             pendingScene = null;
-            foreach (GameObject go in objects.Where(o => o.transform.parent == null && !o.dontDestroyOnLoad).ToList())
-            {
-                DestroyNow(go);
-            }
+            Unload(objects.Where(o => o.transform.parent == null && !o.dontDestroyOnLoad).ToList());
             built = new List<GameObject>();
             building = true;
             try
@@ -88,10 +85,7 @@ namespace UnityEngine
         /// <summary>Destroys every object, kept ones too, and forgets pending work: a fresh start for the host.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList())
-            {
-                DestroyNow(go);
-            }
+            Unload(objects.Where(o => o.transform.parent == null).ToList());
             coroutines.Clear();
             invokes.Clear();
             pendingDestroys.Clear();
@@ -142,6 +136,19 @@ namespace UnityEngine
             if (pendingScene != null)
             {
                 LoadScene(pendingScene);
+            }
+        }
+
+        // OnDisable for every object first, while the others still stand, then destroys them
+        private static void Unload(List<GameObject> roots)
+        {
+            foreach (GameObject go in roots.Where(o => o.InScene && o.activeInHierarchy))
+            {
+                Deactivate(go);
+            }
+            foreach (GameObject go in roots)
+            {
+                DestroyNow(go);
             }
         }
 

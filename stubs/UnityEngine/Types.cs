@@ -176,13 +176,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new System.Random();
-
-        /// <summary>Starts the sequence again from a seed.</summary>
-        public static void InitState(int seed)
-        {
-            random = new System.Random(seed);
-        }
+        private static readonly System.Random random = new System.Random();
 
         public static int Range(int min, int max)
         {

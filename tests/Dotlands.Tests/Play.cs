@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Facebook.Unity;
@@ -27,6 +28,8 @@ namespace Dotlands.Tests
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Application.platform = RuntimePlatform.Android;
             CHGameController.GameMode = mode;
+            UnityEngine.Screen.width = 1440;
+            UnityEngine.Screen.height = 2960;
             Host host = new Host(false);
             host.Start(scene);
             return host;
@@ -50,6 +53,63 @@ namespace Dotlands.Tests
         public static bool Drawn(int row, int column, CHEdge edge)
         {
             return Host.Board().TileAt(row, column).LineAtEdge(edge).Selected;
+        }
+
+        public static int LinesDrawn(CHGrid grid = null)
+        {
+            grid = grid ?? Host.Board();
+            HashSet<CHLine> lines = new HashSet<CHLine>();
+            for (int i = 0; i < grid.TileCount; i++)
+            {
+                CHTile tile = grid.TileAt(i / grid.Columns, i % grid.Columns);
+                for (CHEdge edge = CHEdge.Top; edge <= CHEdge.Left; edge++)
+                {
+                    if (tile.LineAtEdge(edge).Selected)
+                    {
+                        lines.Add(tile.LineAtEdge(edge));
+                    }
+                }
+            }
+            return lines.Count;
+        }
+
+        /// <summary>Taps the first line of the board not drawn yet, row by row.</summary>
+        public static void TapOpenLine(Host host)
+        {
+            CHGrid grid = Host.Board();
+            for (int r = 0; r < grid.Rows; r++)
+            {
+                for (int c = 0; c < grid.Columns; c++)
+                {
+                    foreach (CHEdge edge in new[] { CHEdge.Top, CHEdge.Left, CHEdge.Bottom, CHEdge.Right })
+                    {
+                        bool inner = (edge == CHEdge.Bottom && r < grid.Rows - 1) || (edge == CHEdge.Right && c < grid.Columns - 1);
+                        if (!inner && !Drawn(r, c, edge))
+                        {
+                            host.Tap(r, c, edge);
+                            return;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>The local player (A; both on one device) taps open lines on its turns until the results show.</summary>
+        public static void PlayToResults(Host host)
+        {
+            for (int i = 0; i < 5000 && !Game.GOPanel.activeSelf; i++)
+            {
+                if (CHTile.UserInteractionEnabled && (Player('A').HasTurn || CHGameController.GameMode == CHGameMode.TwoPlayers))
+                {
+                    TapOpenLine(host);
+                }
+                else
+                {
+                    host.Wait(0.5f);
+                }
+            }
+            Assert.True(Game.GOPanel.activeSelf, "the game did not end");
+            host.Wait(0.1f);
         }
 
         // The properties a client of this game sets for itself: its player's, flat and under "playerProperties"

@@ -73,6 +73,11 @@ namespace CHController
         private void Start()
         {
             UpdateProfile();
+            BackgroundMusic = (Instantiate(BackgroundMusicPrefab) as GameObject).GetComponent<AudioSource>();
+            if (CHPlayerPreferences.SoundEnabled)
+            {
+                BackgroundMusic.Play();
+            }
             CHAdController adController = CHAdController.Instance;
             adController.RequestBanner();
             adController.RequestInterstitial();

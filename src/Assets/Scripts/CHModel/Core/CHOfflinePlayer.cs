@@ -149,6 +149,11 @@ namespace CHModel
 			if (tile && line)
 			{
 				SelectTileEdge(tile, edge);
+				foreach (CHTile closedTile in closableTiles.FindAll(t => t.State == CHTileState.Closed))
+				{
+					CloseTile(closedTile);
+					switchTurn = false;
+				}
 			}
 			else
 			{
@@ -159,6 +164,10 @@ namespace CHModel
 			if (switchTurn)
 			{
 				gameController.SwitchPlayer();
+			}
+			else
+			{
+				MakeSelection();
 			}
 		}
 
