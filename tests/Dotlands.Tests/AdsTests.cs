@@ -10,20 +10,10 @@ namespace Dotlands.Tests
 {
     public class AdsTests
     {
-        private static Host OpenComputerGame(int interstitialInterval = 1)
-        {
-            Host host = Play.Open("Menu");
-            RemoteSettings.Values["InterstitialAdInterval"] = interstitialInterval;
-            RemoteSettings.ForceUpdate();
-            host.Click("PlayAsGuest");
-            host.Click("StartOfflineGame");
-            return host;
-        }
-
         [Fact]
         public void InterstitialShowsEveryIntervalGamesAndTheGameResetsWhenItCloses()
         {
-            Host host = OpenComputerGame(2);
+            Host host = Play.FromMenu("StartOfflineGame", ("InterstitialAdInterval", 2));
             Play.PlayToResults(host);
             host.Click("PlayAgain");
             Assert.False(InterstitialAd.Showing);
@@ -86,7 +76,7 @@ namespace Dotlands.Tests
         [Fact]
         public void PlayAgainWithoutNetworkShowsTheNoNetworkPanelOnly()
         {
-            Host host = OpenComputerGame();
+            Host host = Play.FromMenu("StartOfflineGame");
             Play.PlayToResults(host);
             host.Run("network off");
             host.Click("PlayAgain");

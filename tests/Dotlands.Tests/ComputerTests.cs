@@ -9,14 +9,6 @@ namespace Dotlands.Tests
 {
     public class ComputerTests
     {
-        private static Host OpenGame()
-        {
-            Host host = Play.Open("Menu");
-            host.Click("PlayAsGuest");
-            host.Click("StartOfflineGame");
-            return host;
-        }
-
         // Three lines of a box drawn the way the grid draws a line from elsewhere
         private static CHTile ThreeLines(int row, int column)
         {
@@ -32,7 +24,7 @@ namespace Dotlands.Tests
         [Fact]
         public void ComputerClosesBoxesFirstTimerRunsDownAndTheGameEnds()
         {
-            Host host = OpenGame();
+            Host host = Play.FromMenu("StartOfflineGame");
             CHPlayer a = Play.Player('A'), b = Play.Player('B');
             Assert.NotNull(b.GetComponent<CHOfflinePlayer>());
             host.Wait(5);
@@ -94,11 +86,7 @@ namespace Dotlands.Tests
         [Fact]
         public void EasyComputerGameEnds()
         {
-            Host host = Play.Open("Menu");
-            RemoteSettings.Values["OfflineDifficulty"] = 1;
-            RemoteSettings.ForceUpdate();
-            host.Click("PlayAsGuest");
-            host.Click("StartOfflineGame");
+            Host host = Play.FromMenu("StartOfflineGame", ("OfflineDifficulty", 1));
             Play.PlayToResults(host);
             Assert.Equal(36, Host.Board().TileCount);
             Assert.False(Host.Board().HasOpenTiles);
@@ -107,7 +95,7 @@ namespace Dotlands.Tests
         [Fact]
         public void PlayAgainStartsAFreshGameAgainstTheComputer()
         {
-            Host host = OpenGame();
+            Host host = Play.FromMenu("StartOfflineGame");
             Play.PlayToResults(host);
             host.Click("PlayAgain");
             host.Wait(1.1f);

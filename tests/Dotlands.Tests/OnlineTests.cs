@@ -13,11 +13,7 @@ namespace Dotlands.Tests
     {
         private static Host OpenOnline(int playersPerGame = 2)
         {
-            Host host = Play.Open("Menu");
-            RemoteSettings.Values["MaximumPlayersPerGame"] = playersPerGame;
-            RemoteSettings.ForceUpdate();
-            host.Click("PlayAsGuest");
-            host.Click("StartMultiplayerGame");
+            Host host = Play.FromMenu("StartMultiplayerGame", ("MaximumPlayersPerGame", playersPerGame));
             host.Wait(0.2f);
             return host;
         }

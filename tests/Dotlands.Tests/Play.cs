@@ -35,6 +35,20 @@ namespace Dotlands.Tests
             return host;
         }
 
+        /// <summary>Opens the menu, the remote-settings service answers with these values, then guest and this button.</summary>
+        public static Host FromMenu(string button, params (string key, object value)[] settings)
+        {
+            Host host = Open("Menu");
+            foreach ((string key, object value) in settings)
+            {
+                RemoteSettings.Values[key] = value;
+            }
+            RemoteSettings.ForceUpdate();
+            host.Click("PlayAsGuest");
+            host.Click(button);
+            return host;
+        }
+
         public static CHGameController Game
         {
             get { return CHGameController.Instance; }
