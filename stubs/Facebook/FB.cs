@@ -12,9 +12,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -83,7 +81,7 @@ namespace Facebook.Unity
                 return;
             }
             AccessToken.CurrentAccessToken = new AccessToken { UserId = "10" + (uint)Account.GetHashCode() };
-            callback(new Result { ResultDictionary = new Dictionary<string, object> { { "user_id", AccessToken.CurrentAccessToken.UserId } } });
+            callback(new Result { ResultDictionary = new Dictionary<string, object>() });
         }
 
         public static void LogOut()

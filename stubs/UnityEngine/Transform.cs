@@ -19,16 +19,6 @@ namespace UnityEngine
             get { return parentTransform; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform parent)
         {
             Vector3 world = position;
@@ -130,7 +120,6 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved,
         Stationary,
         Ended,
         Canceled

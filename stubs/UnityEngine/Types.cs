@@ -255,14 +255,12 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
     public enum RuntimePlatform
     {
         OSXPlayer,
-        WindowsPlayer,
         IPhonePlayer,
         Android,
         LinuxPlayer
