@@ -237,7 +237,7 @@ namespace Dotlands.Example
             if (game.SearchPanel.activeSelf)
             {
                 CHSearchGrid search = Engine.Behaviours<CHSearchGrid>().FirstOrDefault();
-                s.AppendLine("Searching for players" + (search != null ? ", grid lines drawn: " + Lines(search) : string.Empty));
+                s.AppendLine("Searching for players" + (search != null ? ", grid lines drawn: " + LinesDrawn(search) : string.Empty));
             }
             CHGrid grid = Board();
             if (grid != null && grid.TileCount > 0)
@@ -246,18 +246,22 @@ namespace Dotlands.Example
             }
         }
 
-        private static int Lines(CHGrid grid)
+        /// <summary>How many lines of the grid are drawn, a line two boxes share counted once.</summary>
+        public static int LinesDrawn(CHGrid grid)
         {
-            int count = 0;
+            HashSet<CHLine> lines = new HashSet<CHLine>();
             for (int i = 0; i < grid.TileCount; i++)
             {
                 CHTile tile = grid.TileAt(i / grid.Columns, i % grid.Columns);
-                for (int e = 0; e < 4; e++)
+                for (CHEdge edge = CHEdge.Top; edge <= CHEdge.Left; edge++)
                 {
-                    count += tile.LineAtEdge((CHEdge)e).Selected ? 1 : 0;
+                    if (tile.LineAtEdge(edge).Selected)
+                    {
+                        lines.Add(tile.LineAtEdge(edge));
+                    }
                 }
             }
-            return count;
+            return lines.Count;
         }
 
         // Dots '+', a drawn line shows the letter of the player whose colour it has, a closed box that of its owner

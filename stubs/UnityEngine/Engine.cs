@@ -159,7 +159,7 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects()
         {
-            return objects.Where(o => o.InScene).ToList();
+            return objects.Where(o => o.InScene);
         }
 
         /// <summary>The enabled behaviours of type T on active objects in the scene.</summary>

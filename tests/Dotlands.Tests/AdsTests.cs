@@ -28,7 +28,7 @@ namespace Dotlands.Tests
             host.Wait(1.1f);
             Assert.False(InterstitialAd.Showing);
             Assert.False(Play.Game.GOPanel.activeSelf);
-            Assert.Equal(0, Play.LinesDrawn());
+            Assert.Equal(0, Host.LinesDrawn(Host.Board()));
             Assert.True(Play.Player('A').HasTurn);
         }
 

@@ -38,14 +38,14 @@ namespace Dotlands.Tests
             Assert.True(a.HasTurn);
             Assert.Equal(1, b.Score);
             Assert.Equal(b.FillColor, box.Background.color);
-            Assert.Equal(6, Play.LinesDrawn());
+            Assert.Equal(6, Host.LinesDrawn(Host.Board()));
 
             float start = Engine.Time;
-            while (Play.LinesDrawn() == 6 && Engine.Time - start < 50)
+            while (Host.LinesDrawn(Host.Board()) == 6 && Engine.Time - start < 50)
             {
                 host.Wait(0.5f);
             }
-            Assert.Equal(7, Play.LinesDrawn());
+            Assert.Equal(7, Host.LinesDrawn(Host.Board()));
             Assert.InRange(Engine.Time - start, 30f, 46f);
             host.Wait(0.2f);
             Assert.True(b.HasTurn);
@@ -100,7 +100,7 @@ namespace Dotlands.Tests
             host.Click("PlayAgain");
             host.Wait(1.1f);
             Assert.False(Play.Game.GOPanel.activeSelf);
-            Assert.Equal(0, Play.LinesDrawn());
+            Assert.Equal(0, Host.LinesDrawn(Host.Board()));
             Assert.True(Play.Player('A').HasTurn);
             Assert.Equal(0, Play.Player('B').Score);
             Assert.NotNull(Play.Player('B').GetComponent<CHOfflinePlayer>());

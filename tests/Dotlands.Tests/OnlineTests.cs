@@ -43,7 +43,7 @@ namespace Dotlands.Tests
             Assert.True(Play.Game.SearchPanel.activeSelf);
             Assert.True(Play.Player('B').IsSearching);
             host.Wait(2);
-            Assert.True(Play.LinesDrawn(Engine.Behaviours<CHSearchGrid>().Single()) > 0);
+            Assert.True(Host.LinesDrawn(Engine.Behaviours<CHSearchGrid>().Single()) > 0);
 
             PhotonPlayer mona = PhotonCloud.AddPlayer("Mona", Play.Properties("Mona", 2));
             host.Wait(0.1f);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Facebook.Unity;
@@ -67,24 +66,6 @@ namespace Dotlands.Tests
         public static bool Drawn(int row, int column, CHEdge edge)
         {
             return Host.Board().TileAt(row, column).LineAtEdge(edge).Selected;
-        }
-
-        public static int LinesDrawn(CHGrid grid = null)
-        {
-            grid = grid ?? Host.Board();
-            HashSet<CHLine> lines = new HashSet<CHLine>();
-            for (int i = 0; i < grid.TileCount; i++)
-            {
-                CHTile tile = grid.TileAt(i / grid.Columns, i % grid.Columns);
-                for (CHEdge edge = CHEdge.Top; edge <= CHEdge.Left; edge++)
-                {
-                    if (tile.LineAtEdge(edge).Selected)
-                    {
-                        lines.Add(tile.LineAtEdge(edge));
-                    }
-                }
-            }
-            return lines.Count;
         }
 
         /// <summary>Taps the first line of the board not drawn yet, row by row.</summary>
