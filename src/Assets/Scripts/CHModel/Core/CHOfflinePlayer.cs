@@ -149,16 +149,17 @@ namespace CHModel
 			if (tile && line)
 			{
 				SelectTileEdge(tile, edge);
-				foreach (CHTile closedTile in closableTiles.FindAll(t => t.State == CHTileState.Closed))
-				{
-					CloseTile(closedTile);
-					switchTurn = false;
-				}
 			}
 			else
 			{
 				yield return new WaitForSecondsRealtime(5f);
 				gameController.MakeRandomSelection(false, out switchTurn);
+			}
+
+			foreach (CHTile closedTile in closableTiles.FindAll(t => t.State == CHTileState.Closed))
+			{
+				CloseTile(closedTile);
+				switchTurn = false;
 			}
 
 			if (switchTurn)
@@ -167,7 +168,9 @@ namespace CHModel
 			}
 			else
 			{
-				MakeSelection();
+				ExitGames.Client.Photon.Hashtable turn = new ExitGames.Client.Photon.Hashtable();
+				turn["playerIdentifier"] = Player.Identifier;
+				gameController.OnNetworkEvent(101, turn, Player.Identifier);
 			}
 		}
 
