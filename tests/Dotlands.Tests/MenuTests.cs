@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Facebook.Unity;
@@ -64,6 +65,10 @@ namespace Dotlands.Tests
             Assert.True(Play.Menu.LoginPanel.activeSelf);
 
             host.Run("network on");
+            foreach (string cached in Directory.GetFiles(Application.persistentDataPath))
+            {
+                File.Delete(cached);
+            }
             host.Click("FacebookLogin");
             host.Wait(0.1f);
             CHMenuController menu = Play.Menu;
@@ -73,6 +78,7 @@ namespace Dotlands.Tests
             Assert.True(menu.ProfilePicture.gameObject.activeSelf);
             Assert.Equal(4, menu.ProfilePicture.sprite.texture.width);
             Assert.True(menu.ProfilePictureMask.enabled);
+            Assert.NotEmpty(Directory.GetFiles(Application.persistentDataPath));
         }
 
         [Fact]

@@ -147,6 +147,22 @@ namespace Dotlands.Tests
         }
 
         [Fact]
+        public void APlayerWhoLeavesWhileWaitingIsLeftOutOfTheTurnOrder()
+        {
+            Host host = OpenOnline(4);
+            PhotonPlayer mona = PhotonCloud.AddPlayer("Mona", Play.Properties("Mona", 0));
+            PhotonPlayer leo = PhotonCloud.AddPlayer("Leo", Play.Properties("Leo", 3));
+            PhotonCloud.RemovePlayer(mona);
+            host.Click("StartGame");
+            int[] order = (int[])((Hashtable)Sent(CHEvent.StartGame).Content)["playerOrder"];
+            Assert.Equal(new[] { PhotonNetwork.player.ID, leo.ID }, order);
+
+            host.Wait(0.1f);
+            host.Tap(0, 0, CHEdge.Top);
+            Assert.Equal(leo.ID, ((Hashtable)Sent(CHEvent.PlayerTurnStarted).Content)["playerIdentifier"]);
+        }
+
+        [Fact]
         public void WhenTheMasterLeavesWhileWaitingTheJoinerBecomesMaster()
         {
             Host host = Play.Open("Menu");

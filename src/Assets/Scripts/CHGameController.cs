@@ -1135,6 +1135,7 @@ namespace CHController
 			if (GameState == CHGameState.WaitForPlayers)
 			{
 				this.players.Remove(otherPlayerIdentifier);
+				playerList.Remove(p);
 
 				//search player
 				for (int i = 1; i < maximumPlayersPerGame; i++)

@@ -64,7 +64,7 @@ namespace CHNetwork
 
                         if(dataValue != null && dataValue.Contains(urlKey))
                         {   
-                            requester.StartCoroutine(DownloadURL(dataValue[urlKey] as string, filePath, callback));        
+                            requester.StartCoroutine(DownloadURL(dataValue[urlKey] as string, useCache ? Application.persistentDataPath + '/' + GetMD5Hash(url) : string.Empty, callback));        
                         }
                     }
                     else
