@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace CHModel
 {
-	public static class CHEnumExtenions
+	public static class CHEnumExtensions
 	{
 		public static bool IsValid(this CHDotIndex index)
 		{
