@@ -159,14 +159,14 @@ namespace CHController
 
 		private void OnEnable()
 		{
-			EventManager.TileEvents.StartListening("CHTileDidCloseEvent", TileDidClose);
-			EventManager.StartListening("CHAdInterstitialDidCloseEvent", InterstitialDidClose);
+			EventManager.TileEvents.StartListening(CHTile.DidCloseEvent, TileDidClose);
+			EventManager.StartListening(CHAdController.InterstitialDidCloseEvent, InterstitialDidClose);
 		}
 
 		private void OnDisable()
 		{
-			EventManager.TileEvents.StopListening("CHTileDidCloseEvent", TileDidClose);
-			EventManager.StopListening("CHAdInterstitialDidCloseEvent", InterstitialDidClose);
+			EventManager.TileEvents.StopListening(CHTile.DidCloseEvent, TileDidClose);
+			EventManager.StopListening(CHAdController.InterstitialDidCloseEvent, InterstitialDidClose);
 		}
 
 		// Update is called once per frame

@@ -36,14 +36,14 @@ namespace CHModel
 
     void OnEnable()
     {
-      Debug.Log("Started listening to event " + "CHTileDidCloseEvent");
-      EventManager.TileEvents.StartListening("CHTileDidCloseEvent", TileDidClose);
+      Debug.Log("Started listening to event " + CHTile.DidCloseEvent);
+      EventManager.TileEvents.StartListening(CHTile.DidCloseEvent, TileDidClose);
     }
 
     protected void OnDisable()
     {
-      Debug.Log("Stopped listening to event " + "CHTileDidCloseEvent");
-      EventManager.TileEvents.StopListening("CHTileDidCloseEvent", TileDidClose);
+      Debug.Log("Stopped listening to event " + CHTile.DidCloseEvent);
+      EventManager.TileEvents.StopListening(CHTile.DidCloseEvent, TileDidClose);
     }
 
     public CHTile TileAt(int row, int column)

@@ -24,20 +24,20 @@ namespace CHModel
 
 		private void OnEnable()
 		{
-			EventManager.StartListening("CHRSDidUpdateSettings", UpdateDifficultyLevel);
+			EventManager.StartListening(CHRemoteSettings.HasUpdatesEvent, UpdateDifficultyLevel);
 			
 			CHTileEvent tileEvents = EventManager.TileEvents;
-			tileEvents.StartListening("CHTileDidBecomeClosableEvent", TileDidBecomeClosable);
-			tileEvents.StartListening("CHTileDidCloseEvent", TileDidClose);
+			tileEvents.StartListening(CHTile.DidBecomeClosableEvent, TileDidBecomeClosable);
+			tileEvents.StartListening(CHTile.DidCloseEvent, TileDidClose);
 		}
 
 		private void OnDisable()
 		{
-			EventManager.StopListening("CHRSDidUpdateSettings", UpdateDifficultyLevel);
+			EventManager.StopListening(CHRemoteSettings.HasUpdatesEvent, UpdateDifficultyLevel);
 			
 			CHTileEvent tileEvents = EventManager.TileEvents;
-			tileEvents.StopListening("CHTileDidBecomeClosableEvent", TileDidBecomeClosable);
-			tileEvents.StopListening("CHTileDidCloseEvent", TileDidClose);
+			tileEvents.StopListening(CHTile.DidBecomeClosableEvent, TileDidBecomeClosable);
+			tileEvents.StopListening(CHTile.DidCloseEvent, TileDidClose);
 		}
 
 		public void MakeSelection()
@@ -170,7 +170,7 @@ namespace CHModel
 			{
 				ExitGames.Client.Photon.Hashtable turn = new ExitGames.Client.Photon.Hashtable();
 				turn["playerIdentifier"] = Player.Identifier;
-				gameController.OnNetworkEvent(101, turn, Player.Identifier);
+				gameController.OnNetworkEvent((byte)CHController.CHEvent.PlayerTurnStarted, turn, Player.Identifier);
 			}
 		}
 
@@ -238,10 +238,10 @@ namespace CHModel
 			Player.Score++;
 
 			ExitGames.Client.Photon.Hashtable parameters = new ExitGames.Client.Photon.Hashtable();
-			parameters["tileIndex"] = tile.Index;
-			parameters["score"] = Player.Score;
+			parameters[CHController.CHGameController.KeyTileIndex] = tile.Index;
+			parameters[CHController.CHGameController.KeyScore] = Player.Score;
 
-			CHController.CHGameController.Instance.OnNetworkEvent(104, parameters, Player.Identifier);
+			CHController.CHGameController.Instance.OnNetworkEvent((byte)CHController.CHEvent.CloseTile, parameters, Player.Identifier);
 		}
 
 		private void TileDidBecomeClosable(CHTile tile)
