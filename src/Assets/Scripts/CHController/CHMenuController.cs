@@ -192,9 +192,7 @@ namespace CHController
 
         public void RateUs()
         {
-            string link = string.Empty;
-            link = CHRemoteSettings.PlayStoreURL;
-            Application.OpenURL(link);
+            Application.OpenURL(CHRemoteSettings.PlayStoreURL);
         }
 
         public void SelectAvatar(int avatarIndex)

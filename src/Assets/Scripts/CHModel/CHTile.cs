@@ -92,9 +92,7 @@ namespace CHModel
                 return;
             }
 
-            var validInput = false;
-
-            validInput = Input.touchCount == 1;
+            var validInput = Input.touchCount == 1;
 
             if(!validInput)
             {
@@ -106,12 +104,9 @@ namespace CHModel
                 return;
             }
 
-            var phase = TouchPhase.Stationary;
-            var position = Vector2.zero;
-
             var touch = Input.touches[0];
-            phase = touch.phase;
-            position = touch.position;
+            var phase = touch.phase;
+            var position = touch.position;
 
             if(!RectTransformUtility.RectangleContainsScreenPoint(rectTransform, position, Camera.main))
             {
@@ -210,7 +205,7 @@ namespace CHModel
                 }
             }
 
-            var line = (CHLine) null;
+            CHLine line = null;
             var lineEdge = CHEdge.Top;
 
             const float availableOffset = 0.2f;

@@ -94,7 +94,6 @@ namespace CHModel
 			CHEdge edge = CHEdge.Top;
 
 			int tileCount = Grid.TileCount;
-			int tileIndex = -1;
 
 			for (int i = 0; i < tileCount; i++)
 			{
@@ -115,8 +114,6 @@ namespace CHModel
 					tile = null;
 					continue;
 				}
-
-				tileIndex = tile.Index;
 
 				for (int j = 0; j < 4; j++)
 				{

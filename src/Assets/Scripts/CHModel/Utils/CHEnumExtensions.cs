@@ -9,14 +9,14 @@ namespace CHModel
 	{
 		public static bool IsValid(this CHDotIndex index)
 		{
-			return (int)index >= (int)CHDotIndex.TopLeft &&
-				   (int)index <= (int)CHDotIndex.BottomRight;
+			return index >= CHDotIndex.TopLeft &&
+				   index <= CHDotIndex.BottomRight;
 		}
 
 		public static bool IsValid(this CHEdge edge)
 		{
-			return (int)edge >= (int)CHEdge.Top &&
-				   (int)edge <= (int)CHEdge.Left;
+			return edge >= CHEdge.Top &&
+				   edge <= CHEdge.Left;
 		}
 	}
 }

@@ -73,11 +73,9 @@ namespace CHNetwork
             }
             set
             {
-                var properties = value as ExitGames.Client.Photon.Hashtable;
-
-                if(properties != null)
+                if(value != null)
                 {
-                    PhotonNetwork.player.SetCustomProperties(properties);
+                    PhotonNetwork.player.SetCustomProperties(value);
                 }
             }
         }
@@ -181,7 +179,7 @@ namespace CHNetwork
                 return null;
             }
 
-            var player = (PhotonPlayer) null;
+            PhotonPlayer player = null;
 
             foreach(var element in PhotonNetwork.playerList)
             {
@@ -209,7 +207,7 @@ namespace CHNetwork
             }
 
             // Find the player based on the id
-            var player = (PhotonPlayer) null;
+            PhotonPlayer player = null;
                 
             if(PhotonNetwork.player != null && (identifier == -1 || identifier == PhotonNetwork.player.ID))
             {
