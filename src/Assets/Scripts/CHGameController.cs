@@ -18,7 +18,7 @@ namespace CHController
 		private const string KeyColor = "color";
 		public const string KeyTileIndex = "tileIndex";
 		private const string KeyEdge = "edge";
-		private const string KeyPlayerIdentifer = "playerIdentifier";
+		private const string KeyPlayerIdentifier = "playerIdentifier";
 		public const string KeyScore = "score";
 		private const string KeyPlayerProperties = "playerProperties";
 		private const string KeyPlayerOrder = "playerOrder";
@@ -464,10 +464,10 @@ namespace CHController
 				CHTile.UserInteractionEnabled = false;
 
 				Hashtable data = new Hashtable();
-				data[KeyPlayerIdentifer] = networkController.PlayerIdentifier;
+				data[KeyPlayerIdentifier] = networkController.PlayerIdentifier;
 				if (offlinePlayer)
 				{
-					data[KeyPlayerIdentifer] = CurrentPlayer.Identifier;
+					data[KeyPlayerIdentifier] = CurrentPlayer.Identifier;
 				}
 
 				networkController.BroadcastEvent((byte)CHEvent.PlayerTurnEnded, data, true);
@@ -1161,7 +1161,7 @@ namespace CHController
 				if (networkController.IsMasterClient && p.HasTurn)
 				{
 					Hashtable data = new Hashtable();
-					data[KeyPlayerIdentifer] = otherPlayerIdentifier;
+					data[KeyPlayerIdentifier] = otherPlayerIdentifier;
 					networkController.BroadcastEvent((byte)CHEvent.PlayerTurnEnded, data, true);
 					OnNetworkEvent((byte)CHEvent.PlayerTurnEnded, data, networkController.PlayerIdentifier);
 				}
@@ -1210,7 +1210,7 @@ namespace CHController
 				if (networkController.IsMasterClient)
 				{
 					data = new Hashtable();
-					data[KeyPlayerIdentifer] = localPlayerId;
+					data[KeyPlayerIdentifier] = localPlayerId;
 					networkController.BroadcastEvent((byte)CHEvent.PlayerTurnStarted, data, true);
 					OnNetworkEvent((byte)CHEvent.PlayerTurnStarted, data, localPlayerId);
 				}
@@ -1237,7 +1237,7 @@ namespace CHController
 					break;
 				}
 
-				senderIdentifier = (int)data[KeyPlayerIdentifer];
+				senderIdentifier = (int)data[KeyPlayerIdentifier];
 				if (players.ContainsKey(senderIdentifier))
 				{
 					CurrentPlayer.HasTurn = false;
@@ -1273,7 +1273,7 @@ namespace CHController
 					break;
 				}
 
-				senderIdentifier = (int)data[KeyPlayerIdentifer];
+				senderIdentifier = (int)data[KeyPlayerIdentifier];
 				int len = this.playerList.Count;
 				int current = -1;
 				int nextId = -1;
@@ -1298,9 +1298,9 @@ namespace CHController
 
 				if (players.ContainsKey(senderIdentifier))
 				{
-					Hashtable event1Data = new Hashtable();
-					event1Data[KeyPlayerIdentifer] = senderIdentifier;
-					networkController.BroadcastEvent((byte)CHEvent.PlayerTurnStarted, event1Data, false);
+					Hashtable turnData = new Hashtable();
+					turnData[KeyPlayerIdentifier] = senderIdentifier;
+					networkController.BroadcastEvent((byte)CHEvent.PlayerTurnStarted, turnData, false);
 				}
 				else
 				{
@@ -1426,7 +1426,7 @@ namespace CHController
 			if (turnSwitch)
 			{
 				Hashtable data = new Hashtable();
-				data[KeyPlayerIdentifer] = CurrentPlayer.Identifier;
+				data[KeyPlayerIdentifier] = CurrentPlayer.Identifier;
 				networkController.BroadcastEvent((byte)CHEvent.PlayerTurnEnded, data, true);
 				OnNetworkEvent((byte)CHEvent.PlayerTurnEnded, data, networkController.PlayerIdentifier);
 			}

@@ -98,10 +98,10 @@ namespace CHModel
 			for (int i = 0; i < tileCount; i++)
 			{
 				int index = UnityEngine.Random.Range(0, tileCount);
-				int row = index % Grid.Rows;
-				int column = index / Grid.Rows;
+				int column = index % Grid.Rows;
+				int row = index / Grid.Rows;
 
-				tile = Grid.TileAt(column, row);
+				tile = Grid.TileAt(row, column);
 
 				if (!tile || tile.State == CHTileState.Closed)
 				{

@@ -380,19 +380,19 @@ namespace CHModel
 
 		private void UpdateProfilePicture()
 		{
-			CHAvatar AV = CHAvatar.Instance;
+			CHAvatar avatars = CHAvatar.Instance;
 
-			if (!Picture || !AV)
+			if (!Picture || !avatars)
 			{
 				return;
 			}
 
 			Picture.gameObject.SetActive(false);
 
-			if (avatarIndex > -1 && avatarIndex < AV.Count)
+			if (avatarIndex > -1 && avatarIndex < avatars.Count)
 			{
 				Picture.gameObject.SetActive(true);
-				Picture.sprite = AV.AvatarAt(AvatarIndex);
+				Picture.sprite = avatars.AvatarAt(AvatarIndex);
 
 				if (PictureMask)
 				{
@@ -401,9 +401,9 @@ namespace CHModel
 			}
 			else if (facebookIdentifier.Length > 0)
 			{
-				CHNetworkUtilities NU = CHNetworkUtilities.Instance;
+				CHNetworkUtilities networkUtilities = CHNetworkUtilities.Instance;
 				
-				NU.DownloadFacebookUserProfilePicture(FacebookIdentifier, true, this, (string error, WWW response) =>
+				networkUtilities.DownloadFacebookUserProfilePicture(FacebookIdentifier, true, this, (string error, WWW response) =>
 				{
 					if (response != null && response.texture != null && avatarIndex < 0)
 					{

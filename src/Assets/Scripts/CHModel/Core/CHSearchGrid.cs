@@ -57,10 +57,10 @@ namespace CHModel
 				for (int i = 0; i < tileCount; i++)
 				{
 					int index = UnityEngine.Random.Range(0, tileCount);
-					int row = index % Rows;
-					int column = index / Rows;
+					int column = index % Rows;
+					int row = index / Rows;
 
-					tile = TileAt(column, row);
+					tile = TileAt(row, column);
 					
 					if (!tile || tile.State == CHTileState.Closed)
 					{
