@@ -1,9 +1,5 @@
 using System;
-using FacebookSdk = Facebook.Unity.FB;
-using FacebookResult = Facebook.Unity.IResult;
-using FacebookGraphResult = Facebook.Unity.IGraphResult;
-using FacebookLoginResult = Facebook.Unity.ILoginResult;
-using FacebookAsyncCallback = Facebook.Unity.FacebookDelegate<Facebook.Unity.IResult>;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -57,13 +53,13 @@ namespace CHController
                 ButtonNoAds.interactable = false;
             }
             // Get facebook login state
-            if (FacebookSdk.IsInitialized)
+            if (FB.IsInitialized)
             {
                 RetrievePlayerDetails();
             }
             else
             {
-                FacebookSdk.Init(() =>
+                FB.Init(() =>
                 {
                     RetrievePlayerDetails();
                 });
@@ -85,7 +81,7 @@ namespace CHController
 
         public void FacebookLogin()
         {
-            if (FacebookSdk.IsLoggedIn)
+            if (FB.IsLoggedIn)
             {
                 RetrievePlayerDetails();
                 HideLoginPanel();
@@ -101,7 +97,7 @@ namespace CHController
                     }
                     return;
                 }
-                FacebookSdk.LogInWithReadPermissions(null, (FacebookLoginResult result) =>
+                FB.LogInWithReadPermissions(null, (ILoginResult result) =>
                 {
                     if (result.Cancelled || result.Error != null)
                     {
@@ -238,7 +234,7 @@ namespace CHController
                     ProfilePictureMask.enabled = false;
                 }
             }
-            else if (FacebookSdk.IsLoggedIn)
+            else if (FB.IsLoggedIn)
             {
                 CHNetworkUtilities networkUtilities = CHNetworkUtilities.Instance;
                 networkUtilities.DownloadFacebookUserProfilePicture(string.Empty, true, this, (string error, WWW response) =>
@@ -293,7 +289,7 @@ namespace CHController
 
         private void RetrievePlayerDetails()
         {
-            if (!FacebookSdk.IsLoggedIn || CHPlayerPreferences.IsGuest)
+            if (!FB.IsLoggedIn || CHPlayerPreferences.IsGuest)
             {
                 return;
             }
@@ -322,7 +318,7 @@ namespace CHController
             {
                 string field = "first_name";
                 string query = "me?fields=" + field;
-                FacebookSdk.API(query, Facebook.Unity.HttpMethod.GET, delegate (FacebookGraphResult result) {
+                FB.API(query, HttpMethod.GET, delegate (IGraphResult result) {
                     if (!result.Cancelled && result.ResultDictionary != null && result.ResultDictionary.ContainsKey(field))
                     {
                         name = result.ResultDictionary[field] as string;
