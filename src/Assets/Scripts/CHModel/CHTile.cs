@@ -405,25 +405,25 @@ namespace CHModel
             }
 
             // Fetch relevant dots and line references
-            var top_dt_t = tile.Dots[(int)CHDotIndex.BottomLeft];
-            var btm_dt_t = tile.Dots[(int)CHDotIndex.BottomRight];
+            var left_dt_t = tile.Dots[(int)CHDotIndex.BottomLeft];
+            var right_dt_t = tile.Dots[(int)CHDotIndex.BottomRight];
             var middleT = tile.Lines[(int)CHEdge.Bottom];
 
-            var top_dt_c = Dots[(int)CHDotIndex.TopLeft];
-            var btm_dt_c = Dots[(int)CHDotIndex.TopRight];
+            var left_dt_c = Dots[(int)CHDotIndex.TopLeft];
+            var right_dt_c = Dots[(int)CHDotIndex.TopRight];
             var middleC = Lines[(int)CHEdge.Top];   
 
             // Replace the current tile (bottom tile) references and destroy old connections
-            if(top_dt_t != top_dt_c)
+            if(left_dt_t != left_dt_c)
             {
-                DestroyObject(top_dt_c.gameObject);
-                Dots[(int)CHDotIndex.TopLeft] = top_dt_t;
+                DestroyObject(left_dt_c.gameObject);
+                Dots[(int)CHDotIndex.TopLeft] = left_dt_t;
             }
 
-            if(btm_dt_t != btm_dt_c)
+            if(right_dt_t != right_dt_c)
             {
-                DestroyObject(btm_dt_c.gameObject);
-                Dots[(int)CHDotIndex.TopRight] = btm_dt_t;
+                DestroyObject(right_dt_c.gameObject);
+                Dots[(int)CHDotIndex.TopRight] = right_dt_t;
             }
 
             if(middleT != middleC)
