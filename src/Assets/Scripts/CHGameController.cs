@@ -18,7 +18,7 @@ namespace CHController
 		private const string KeyColor = "color";
 		public const string KeyTileIndex = "tileIndex";
 		private const string KeyEdge = "edge";
-		private const string KeyPlayerIdentifier = "playerIdentifier";
+		public const string KeyPlayerIdentifier = "playerIdentifier";
 		public const string KeyScore = "score";
 		private const string KeyPlayerProperties = "playerProperties";
 		private const string KeyPlayerOrder = "playerOrder";

@@ -166,7 +166,7 @@ namespace CHModel
 			else
 			{
 				ExitGames.Client.Photon.Hashtable turn = new ExitGames.Client.Photon.Hashtable();
-				turn["playerIdentifier"] = Player.Identifier;
+				turn[CHController.CHGameController.KeyPlayerIdentifier] = Player.Identifier;
 				gameController.OnNetworkEvent((byte)CHController.CHEvent.PlayerTurnStarted, turn, Player.Identifier);
 			}
 		}
