@@ -396,8 +396,8 @@ namespace CHController
 
 		public void PlayAgain()
 		{
-			CHNetworkUtilities ntwkUtils = CHNetworkUtilities.Instance;
-			if (!ntwkUtils.IsNetworkReachable())
+			CHNetworkUtilities networkUtilities = CHNetworkUtilities.Instance;
+			if (!networkUtilities.IsNetworkReachable())
 			{
 				if (NoNetworkPanel)
 				{
@@ -527,20 +527,20 @@ namespace CHController
 					switchTurn = false;
 				}
 
-                CHTile[] a = { tile.Top, tile.Right, tile.Bottom, tile.Left };
-                foreach (CHTile t in a)
+                CHTile[] neighbours = { tile.Top, tile.Right, tile.Bottom, tile.Left };
+                foreach (CHTile neighbour in neighbours)
                 {
-                    if (!t || t.State == CHTileState.Closed)
+                    if (!neighbour || neighbour.State == CHTileState.Closed)
                     {
                         continue;
                     }
-                    t.EvaluateState();
-                    if (t.State == CHTileState.Closed)
+                    neighbour.EvaluateState();
+                    if (neighbour.State == CHTileState.Closed)
                     {
-                        grid.CloseTile(t.Index, CurrentPlayer.FillColor);
+                        grid.CloseTile(neighbour.Index, CurrentPlayer.FillColor);
                         if (canPostEvents)
                         {
-                            TileDidClose(t);
+                            TileDidClose(neighbour);
                         }
                         switchTurn = false;
                     }

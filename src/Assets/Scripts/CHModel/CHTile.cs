@@ -161,25 +161,25 @@ namespace CHModel
                             shouldSwitchPlayer = false;
                         }
 
-                        CHTile[] ctiles = {Top, Right, Bottom, Left};
+                        CHTile[] neighbours = {Top, Right, Bottom, Left};
 
-                        foreach(var ctile in ctiles)
+                        foreach(var neighbour in neighbours)
                         {
-                            if(!ctile || ctile.state == CHTileState.Closed)
+                            if(!neighbour || neighbour.state == CHTileState.Closed)
                             {
                                 continue;
                             }
 
-                            ctile.EvaluateState();
+                            neighbour.EvaluateState();
 
-                            if(ctile.state == CHTileState.Closed)
+                            if(neighbour.state == CHTileState.Closed)
                             {
                                 shouldSwitchPlayer = false;
 
                                 player.Score++;
 
-                                ctile.CloseTile(player.FillColor);
-                                EventManager.TileEvents.TriggerEvent(DidCloseEvent, ctile);
+                                neighbour.CloseTile(player.FillColor);
+                                EventManager.TileEvents.TriggerEvent(DidCloseEvent, neighbour);
                             }
                         }
 
