@@ -55,6 +55,28 @@ namespace Dotlands.Tests
         }
 
         [Fact]
+        public void ComputerTriesOtherBoxesWhenItsPicksHitDrawnLines()
+        {
+            Host host = Play.FromMenu("StartOfflineGame", ("OfflineDifficulty", 1));
+            host.Tap(0, 0, CHEdge.Top);
+            // Left open: the outer left and right lines, each its box's last, and the four lines of box 2,2
+            Play.DrawAllBut((row, column, edge) => (column == 0 && edge == CHEdge.Left) || (column == 5 && edge == CHEdge.Right)
+                || System.Math.Abs(row - 2) + System.Math.Abs(column - 2) <= 1);
+            int lines = Host.LinesDrawn(Host.Board());
+            float last = Engine.Time;
+            while (Play.Player('B').Score < 12)
+            {
+                Assert.InRange(Engine.Time - last, 0f, 5.3f);
+                host.Wait(0.1f);
+                if (Host.LinesDrawn(Host.Board()) > lines)
+                {
+                    lines = Host.LinesDrawn(Host.Board());
+                    last = Engine.Time;
+                }
+            }
+        }
+
+        [Fact]
         public void RemoteSettingsApplyOnUpdateAndReachTheComputer()
         {
             Host host = Play.Open("Menu");
@@ -97,10 +119,14 @@ namespace Dotlands.Tests
         {
             Host host = Play.FromMenu("StartOfflineGame");
             Play.PlayToResults(host);
+            CHPlayer holder = Play.Player('A').HasTurn ? Play.Player('A') : Play.Player('B');
+            host.Wait(CHRemoteSettings.PlayerTurnDuration + 1);
+            Assert.True(holder.HasTurn);
             host.Click("PlayAgain");
             host.Wait(1.1f);
             Assert.False(Play.Game.GOPanel.activeSelf);
             Assert.Equal(0, Host.LinesDrawn(Host.Board()));
+            Assert.Equal(0, Host.Board().TileAt(0, 0).NumberOfSelectedEdges);
             Assert.True(Play.Player('A').HasTurn);
             Assert.Equal(0, Play.Player('B').Score);
             Assert.NotNull(Play.Player('B').GetComponent<CHOfflinePlayer>());

@@ -35,5 +35,34 @@ namespace Dotlands.Tests
             right.EvaluateState();
             Assert.Equal(CHTileState.CanClose, right.State);
         }
+
+        [Fact]
+        public void ANonSquareGridFindsAndLinksTilesByRowAndColumn()
+        {
+            Play.Open("Gameplay");
+            CHGrid grid = new GameObject("Grid").AddComponent<CHGrid>();
+            grid.TilePrefab = Host.Board().TilePrefab;
+            grid.Rows = 2;
+            grid.Columns = 3;
+            grid.ConstructTiles();
+            Assert.Equal(5, grid.TileAt(1, 2).Index);
+            Assert.Same(grid.TileAt(0, 0), grid.TileAt(1, 0).Top);
+            Assert.Same(grid.TileAt(1, 1), grid.TileAt(1, 2).Left);
+        }
+
+        [Fact]
+        public void TheRandomOpenTileIsFoundWhenOnlyOneIsLeft()
+        {
+            Play.Open("Gameplay");
+            Play.DrawAllBut((row, column, edge) => row == 5 && column == 5 && edge == CHEdge.Right);
+            for (int i = 0; i < 10; i++)
+            {
+                CHTile tile;
+                CHEdge edge;
+                Host.Board().GetRandomOpenTile(out tile, out edge);
+                Assert.Same(Host.Board().TileAt(5, 5), tile);
+                Assert.Equal(CHEdge.Right, edge);
+            }
+        }
     }
 }

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ExitGames.Client.Photon;
 using UnityEngine;
+using UnityEngine.UI;
 using CHController;
 using CHModel;
 using Dotlands.Example;
@@ -119,6 +121,27 @@ namespace Dotlands.Tests
             Assert.Equal("Menu", Engine.SceneName);
             Assert.False(PhotonNetwork.connected);
             Assert.Equal(1, room.PlayerCount);
+        }
+
+        [Fact]
+        public void APlayerWhoLeavesOnItsTurnLosesTheTurnMark()
+        {
+            Host host = Play.Open("Menu");
+            PhotonPlayer master = new PhotonPlayer("Mona", Play.Properties("Mona", 1));
+            PhotonPlayer leo = new PhotonPlayer("Leo", Play.Properties("Leo", 3));
+            PhotonCloud.AddRoom("CHDL3456", 3, master, leo);
+            host.Click("PlayAsGuest");
+            host.Click("StartMultiplayerGame");
+            host.Wait(0.2f);
+            PhotonCloud.RaiseEvent(master, (byte)CHEvent.StartGame, Data("playerOrder", new[] { master.ID, leo.ID, PhotonNetwork.player.ID }));
+            PhotonCloud.RaiseEvent(master, (byte)CHEvent.PlayerTurnStarted, Data("playerIdentifier", leo.ID));
+            CHPlayer left = Host.Players().Single(p => p.Value.Name == "Leo").Value;
+            Assert.True(left.HasTurn);
+            PhotonCloud.RemovePlayer(leo);
+            host.Wait(0.1f);
+            Image turn = (Image)typeof(CHPlayer).GetField("TurnIndicator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(left);
+            Assert.False(left.IsAvailable);
+            Assert.False(turn.gameObject.activeSelf);
         }
 
         [Fact]

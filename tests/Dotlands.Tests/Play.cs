@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Facebook.Unity;
@@ -66,6 +67,23 @@ namespace Dotlands.Tests
         public static bool Drawn(int row, int column, CHEdge edge)
         {
             return Host.Board().TileAt(row, column).LineAtEdge(edge).Selected;
+        }
+
+        /// <summary>Draws every line of the board that the filter doesn't leave open, as lines drawn elsewhere, then evaluates every box.</summary>
+        public static void DrawAllBut(Func<int, int, CHEdge, bool> open)
+        {
+            CHGrid grid = Host.Board();
+            for (int i = 0; i < grid.TileCount * 4; i++)
+            {
+                if (!open(i / 4 / grid.Columns, i / 4 % grid.Columns, (CHEdge)(i % 4)))
+                {
+                    grid.MakeSelection(i / 4, (CHEdge)(i % 4), Color.white);
+                }
+            }
+            for (int i = 0; i < grid.TileCount; i++)
+            {
+                grid.TileAt(i / grid.Columns, i % grid.Columns).EvaluateState();
+            }
         }
 
         /// <summary>Taps the first line of the board not drawn yet, row by row.</summary>

@@ -1287,7 +1287,7 @@ namespace CHController
 					current = (current >= len) ? 0 : current;
 					if (playerList[current].Identifier == senderIdentifier)
 					{
-						nextId = 0;
+						nextId = current;
 					}
 					else if (playerList[current].IsAvailable)
 					{
@@ -1403,7 +1403,7 @@ namespace CHController
 		{
 			Debug.Log("OnTurnTimeEnds");
 
-			if (GameState != CHGameState.WaitForPlayerInput && !CurrentPlayer.HasTurn)
+			if (GameState != CHGameState.WaitForPlayerInput || !CurrentPlayer.HasTurn)
 			{
 				return;
 			}

@@ -48,7 +48,7 @@ namespace CHModel
 
     public CHTile TileAt(int row, int column)
     {
-      int index = (row < 0 || column < 0) ? -1 : (row * Rows + column);
+      int index = (row < 0 || column < 0) ? -1 : (row * Columns + column);
       return (index >= 0 && index < TileCount) ? tiles[index] : null;
     }
 
@@ -89,7 +89,7 @@ namespace CHModel
               tileController.LinkTopTile(topTile);
             }
             tiles.Add(tileController);
-            tileController.Index = r * Rows + c;
+            tileController.Index = r * Columns + c;
           }
         }
       }
@@ -157,11 +157,12 @@ namespace CHModel
         return;
       }
 
+      int start = Random.Range(0, tileCount);
       for (int i = 0; i < tileCount; i++)
       {
-        int index = Random.Range(0, tileCount);
-        int row = index / Rows;
-        int column = index % Rows;
+        int index = (start + i) % tileCount;
+        int row = index / Columns;
+        int column = index % Columns;
         tile = TileAt(row, column);
         if (!tile || tile.State == CHTileState.Closed)
         {

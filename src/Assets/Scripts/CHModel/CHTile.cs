@@ -322,6 +322,7 @@ namespace CHModel
             Background.gameObject.SetActive(false);
 
             state = CHTileState.Open;
+            NumberOfSelectedEdges = 0;
 
             currentSelection = LineTuple.empty;
             currentLine = null;

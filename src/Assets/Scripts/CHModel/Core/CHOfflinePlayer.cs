@@ -95,11 +95,12 @@ namespace CHModel
 
 			int tileCount = Grid.TileCount;
 
+			int start = UnityEngine.Random.Range(0, tileCount);
 			for (int i = 0; i < tileCount; i++)
 			{
-				int index = UnityEngine.Random.Range(0, tileCount);
-				int column = index % Grid.Rows;
-				int row = index / Grid.Rows;
+				int index = (start + i) % tileCount;
+				int column = index % Grid.Columns;
+				int row = index / Grid.Columns;
 
 				tile = Grid.TileAt(row, column);
 
@@ -134,7 +135,7 @@ namespace CHModel
 					}
 				}
 
-				if (tile)
+				if (tile && line)
 				{
 					break;
 				}

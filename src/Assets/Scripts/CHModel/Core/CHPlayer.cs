@@ -107,7 +107,7 @@ namespace CHModel
 					QuitIndicator.gameObject.SetActive(!value);
 				}
 
-				if (!value && HasTurn)
+				if (!value)
 				{
 					HasTurn = false;
 				}

@@ -57,8 +57,8 @@ namespace CHModel
 				for (int i = 0; i < tileCount; i++)
 				{
 					int index = UnityEngine.Random.Range(0, tileCount);
-					int column = index % Rows;
-					int row = index / Rows;
+					int column = index % Columns;
+					int row = index / Columns;
 
 					tile = TileAt(row, column);
 					
